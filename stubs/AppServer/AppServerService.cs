@@ -10,9 +10,10 @@ namespace AppServer
 {
     /// <summary>
     /// One instance per session: the login and the company belong to the session, the providers'
-    /// data to every session.
+    /// data to every session. Mono hands a FaultException's text to the client only with
+    /// IncludeExceptionDetailInFaults.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServerService : IAppServerService
     {
         static readonly Dictionary<string, object> packets = new Dictionary<string, object>();
@@ -79,6 +80,8 @@ namespace AppServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             ValidarSesion();
+            if (CommandText == null)
+                throw new FaultException("CommandText nulo");
             object paquete = Paquete(ProviderName);
             RecsOut = 1;
             return paquete;
