@@ -52,7 +52,7 @@ namespace KNmComppBD
         /// Rebuilds the channel and then replays the stored login. The order matters because a
         /// session-required contract gives the new channel a session without the earlier login. A
         /// result of 1 is raised as a COMException. Connection and timeout errors during this login
-        /// come back as 0 from ProgramLogin, so they are not raised here.
+        /// also come back as 1 from ProgramLogin, so they are raised here too.
         /// </summary>
         private void InicializaServer()
         {
@@ -64,12 +64,17 @@ namespace KNmComppBD
         }
 
         /// <summary>
-        /// Both values are stored before the channel is built, so a reconnect can reuse them.
+        /// Both values are stored before the channel is built, so a reconnect can reuse them. The
+        /// previous channel is aborted first, so connections don't pile up.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             KactusDiscovery.ServiceWrapper<KNmComppBD.ServiceReference.IAppServerService> ser = new KactusDiscovery.ServiceWrapper<KNmComppBD.ServiceReference.IAppServerService>(valueA, valueB);
             com = ser.Channel;
         }
@@ -327,13 +332,13 @@ namespace KNmComppBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

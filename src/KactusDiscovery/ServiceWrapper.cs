@@ -20,6 +20,8 @@ namespace KactusDiscovery
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmComppWCF"));
             Channel = factory.CreateChannel();
+            // The factory goes with its channel, so closing or aborting the channel releases both.
+            ((ICommunicationObject)Channel).Closed += (sender, e) => factory.Abort();
         }
     }
 }

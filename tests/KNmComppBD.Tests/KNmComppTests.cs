@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
@@ -59,6 +60,10 @@ namespace KNmComppBD.Tests
             Assert.Throws<COMException>(() => knm.BuscarFechaServidor());
             knm.Set_Appserver("localhost", port.ToString());
             Assert.Equal("La sesion no ha iniciado", Assert.Throws<COMException>(() => knm.BuscarFechaServidor()).Message);
+            // Connecting again releases the previous channel.
+            ICommunicationObject anterior = (ICommunicationObject)typeof(KNmCompp).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(knm);
+            knm.Set_Appserver("localhost", port.ToString());
+            Assert.Equal(CommunicationState.Closed, anterior.State);
         }
 
         [Fact]
@@ -72,6 +77,9 @@ namespace KNmComppBD.Tests
             Assert.Equal("Usuario no valido", error);
             Assert.Equal(0, knm.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
             Assert.Equal(new object[] { "ana" }, datos);
+            // A login that can't reach the server is not taken as success.
+            Reiniciar();
+            Assert.Equal(1, knm.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
         }
 
         [Fact]
