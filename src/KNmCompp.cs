@@ -1,8 +1,6 @@
 using Midas;
 using System;
-using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
-using System.DirectoryServices;
 
 namespace KNmComppBD
 {
