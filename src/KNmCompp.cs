@@ -135,7 +135,7 @@ namespace KNmComppBD
             if (Params == DBNull.Value)
                 Params = "";
             object[] MyParams;
-            if (Params is object[] && Params != DBNull.Value)
+            if (Params is object[])
                 MyParams = (object[])Params;
             else
             {
@@ -180,7 +180,7 @@ namespace KNmComppBD
             object[] MyParams;
             // Data must be an object[] or DBNull. Any other type fails this cast before the try
             // block and is not turned into a COMException.
-            if (!(Data == DBNull.Value))
+            if (Data != DBNull.Value)
                 MyParams = (object[])Data;
             else
             {
@@ -385,8 +385,7 @@ namespace KNmComppBD
         {
             try
             {
-                DateTime pDataOUTWCF = com.BuscarFechaServidor();
-                return pDataOUTWCF;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -470,8 +469,7 @@ namespace KNmComppBD
             try
             {
                 object[] pDataINWCF = (object[])pDataIN;
-                int res = com.GenerarRMT(pDataINWCF);
-                return res;
+                return com.GenerarRMT(pDataINWCF);
             }
             catch (FaultException ex)
             {
