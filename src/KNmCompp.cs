@@ -4,7 +4,7 @@ using System.ServiceModel;
 
 namespace KNmComppBD
 {
-    #region KNnComppBD
+    #region KNmComppBD
     /// <summary>
     /// AutoDual makes COM build a class interface from the public members in declaration order.
     /// Reordering, removing or changing a signature changes the layout that already compiled
